@@ -113,9 +113,9 @@ namespace installvirtualcam
                 {
                     System.Console.WriteLine(ex.Message);
                 }
-                // The status is read again only here, after the stop request and the installer
-                // calls; it is not refreshed, so it can be the value cached since line 36, and the
-                // service is started only when that value is Stopped.
+                // The status is refreshed and read again only here, after the stop request and the
+                // installer calls, and the service is started only when it is Stopped.
+                viaVersaSvc.Refresh();
                 ServiceControllerStatus st = viaVersaSvc.Status;
                 writeLog("In install " + st);
 

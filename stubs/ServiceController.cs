@@ -23,7 +23,7 @@ namespace System.ServiceProcess
             get { return Path.Combine(Environment.GetEnvironmentVariable("SCM_DIR"), ServiceName); }
         }
 
-        // Read once and kept, as the framework's class keeps the status it read.
+        // Read once and kept until Refresh, as the framework's class keeps the status it read.
         public ServiceControllerStatus Status
         {
             get
@@ -38,6 +38,11 @@ namespace System.ServiceProcess
                 }
                 return status.Value;
             }
+        }
+
+        public void Refresh()
+        {
+            status = null;
         }
 
         public void Start()

@@ -74,6 +74,16 @@ namespace installvirtualcam.Tests
         }
 
         [Fact]
+        public void InstallStartsTheServiceItStopped()
+        {
+            File.WriteAllText(Service, "Running");
+            Run("Windows 10 Pro", "install");
+            Assert.Contains("In Stop", Log);
+            Assert.Contains("In install Stopped" + Environment.NewLine + "In start", Log);
+            Assert.Equal("Running", File.ReadAllText(Service));
+        }
+
+        [Fact]
         public void RemoveRunsTheUninstallersAndUnregistersTheService()
         {
             File.WriteAllText(Service, "Stopped");
