@@ -10,8 +10,8 @@ namespace installvirtualcam
 	{
         private static void writeLog(String strText)
         {
-            // Appends one line per call; the folder must already exist, otherwise AppendAllText
-            // throws and the caller stops.
+            // Appends one line per call, and creates the folder first where it is missing.
+            Directory.CreateDirectory("C:\\telvilor");
             File.AppendAllText("C:\\telvilor\\abc.txt",strText + Environment.NewLine);
         }
         static void Main(string[] args)
@@ -37,10 +37,18 @@ namespace installvirtualcam
 
                 // Only a running service is stopped; Stop returns without waiting for the service
                 // to reach Stopped.
-                if (viaVersaSvc.Status == ServiceControllerStatus.Running)
+                // A service that is not installed yet throws here, and is installed below.
+                try
                 {
-                    writeLog("In Stop");
-                    viaVersaSvc.Stop();
+                    if (viaVersaSvc.Status == ServiceControllerStatus.Running)
+                    {
+                        writeLog("In Stop");
+                        viaVersaSvc.Stop();
+                    }
+                }
+                catch (Exception ex)
+                {
+                    System.Console.WriteLine(ex.Message);
                 }
                 
              
@@ -55,9 +63,8 @@ namespace installvirtualcam
                      deleteProcess.StartInfo = conProcess;
 				    conProcess.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
                     deleteProcess.Start();
-                    // The fixed 5 second wait gives the removal script time to run before the new
-                    // drivers go in; Start does not wait for the script to finish.
-                    Thread.Sleep(5000);
+                    // The removal script finishes before the new drivers go in.
+                    deleteProcess.WaitForExit();
                 }
                 catch (Exception ex)
                 {
@@ -75,6 +82,7 @@ namespace installvirtualcam
                     installProcess.StartInfo = conProcess;
 				    conProcess.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
                     installProcess.Start();
+                    installProcess.WaitForExit();
                   }
                 catch (Exception ex)
                 {
@@ -91,6 +99,7 @@ namespace installvirtualcam
                     registerProcess.StartInfo = conProcess;
 				    conProcess.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
                     registerProcess.Start();
+                    registerProcess.WaitForExit();
                 }
                 catch (Exception ex)
                 {
@@ -98,8 +107,8 @@ namespace installvirtualcam
                 }
                 try
                 {
-                    // Waits 1 second so the driver scripts started just before have a head start
-                    // before the service registers; none of the earlier processes is awaited.
+                    // Waits 1 second more after the driver scripts have finished before the service
+                    // registers.
                     Thread.Sleep(1000);
                     System.Diagnostics.Process installServiceProcess = new System.Diagnostics.Process();
                     System.Diagnostics.ProcessStartInfo conProcess = new System.Diagnostics.ProcessStartInfo("VIAVersaSvc.exe");
@@ -108,6 +117,7 @@ namespace installvirtualcam
                     installServiceProcess.StartInfo = conProcess;
 				    conProcess.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
                     installServiceProcess.Start();
+                    installServiceProcess.WaitForExit();
                 }
                 catch (Exception ex)
                 {
@@ -153,9 +163,9 @@ namespace installvirtualcam
                 unRegisterServiceProcess.StartInfo = conProcess;
 				    conProcess.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
                 unRegisterServiceProcess.Start();
-                // The 2 second pause lets the service be removed before the audio driver it may be
+                // Waiting for it lets the service be removed before the audio driver it may be
                 // using is uninstalled.
-                Thread.Sleep(2000);
+                unRegisterServiceProcess.WaitForExit();
             }
             catch (Exception ex)
             {
@@ -173,7 +183,7 @@ namespace installvirtualcam
                 unInstallProcess.StartInfo = conProcess;
 				    conProcess.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
                 unInstallProcess.Start();
-                Thread.Sleep(1000);
+                unInstallProcess.WaitForExit();
             }
             catch (Exception ex)
             {
@@ -193,6 +203,7 @@ namespace installvirtualcam
                     unRegisterProcess.StartInfo = conProcess;
 				    conProcess.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
                     unRegisterProcess.Start();
+                    unRegisterProcess.WaitForExit();
                 }
                 catch (Exception ex)
                 {

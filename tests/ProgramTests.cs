@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace installvirtualcam.Tests
@@ -50,6 +51,15 @@ namespace installvirtualcam.Tests
             return process.StandardOutput.ReadToEnd().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
         }
 
+        // Puts a script of that name in the current folder, where Mono finds it first, that takes
+        // longer than any of the program's pauses.
+        private void Slow(String name)
+        {
+            String script = Path.Combine(dir, name);
+            File.WriteAllText(script, "#!/bin/sh\nsleep 2\necho " + name + " done\n");
+            Process.Start("chmod", "+x \"" + script + "\"").WaitForExit();
+        }
+
         [Fact]
         public void RefusesAnythingButWindows10()
         {
@@ -74,6 +84,24 @@ namespace installvirtualcam.Tests
         }
 
         [Fact]
+        public void InstallRegistersAndStartsAServiceNotYetInstalled()
+        {
+            String[] lines = Lines(Run("Windows 10 Pro", "install"));
+            Assert.Contains("VIAVersaSvc.exe -install " + exeDir, lines);
+            Assert.Equal("1", lines[lines.Length - 1]);
+            Assert.Equal("Running", File.ReadAllText(Service));
+        }
+
+        [Fact]
+        public void InstallWaitsForEachScriptBeforeTheNext()
+        {
+            File.WriteAllText(Service, "Stopped");
+            Slow("registerCamera.bat");
+            String[] lines = Lines(Run("Windows 10 Pro", "install"));
+            Assert.Equal(new[] { "registerCamera.bat done", "VIAVersaSvc.exe -install " + exeDir, "1" }, lines.Skip(2));
+        }
+
+        [Fact]
         public void InstallStartsTheServiceItStopped()
         {
             File.WriteAllText(Service, "Running");
@@ -93,6 +121,14 @@ namespace installvirtualcam.Tests
             Assert.Contains("unregisterCamera.bat " + exeDir + "/Video", lines);
             Assert.Equal("1", lines[lines.Length - 1]);
             Assert.False(File.Exists(Service));
+        }
+
+        [Fact]
+        public void RemoveWaitsForEachScriptBeforeTheNext()
+        {
+            Slow("UnInstall.bat");
+            String[] lines = Lines(Run("Windows 10 Pro", "remove"));
+            Assert.Equal(new[] { "UnInstall.bat done", "unregisterCamera.bat " + exeDir + "/Video", "1" }, lines.Skip(1));
         }
     }
 }
