@@ -139,7 +139,7 @@ namespace installvirtualcam
             {
                 // Passing 1 makes removal include the video driver; any other value skips the
                 // camera unregister step.
-                unistallDriver(1);
+                uninstallDriver(1);
             }
             // The final pause and the printed "1" run on both paths, including after removal.
             Thread.Sleep(2000);
@@ -150,7 +150,7 @@ namespace installvirtualcam
         /// driver. Each step swallows its own exception so a failure in one does not stop the
         /// others.
         /// </summary>
-        private static void unistallDriver(int call)
+        private static void uninstallDriver(int call)
         {
             writeLog("In unidnatll");
             // unregister service
